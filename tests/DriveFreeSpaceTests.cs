@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Sysavik.NetViewer.Plugins.API;
+using Sysavik.NetViewer.Plugins.DriveFreeSpace;
+using Xunit;
+
+namespace DriveFreeSpace.Tests
+{
+    public class DriveFreeSpaceTests
+    {
+        private class Store : Dictionary<string, string>, IOptionsLoader, IOptionsWriter
+        {
+            public string GetStringDef(string name, string def)
+            {
+                return TryGetValue(name, out string value) ? value : def;
+            }
+
+            public void SetString(string name, string value)
+            {
+                this[name] = value;
+            }
+        }
+
+        private const string Data = @"# D: before C:, to see the details sorted
+a root\cimv2 Win32_Volume DriveLetter=D: DriveType=3 Capacity=107374182400 FreeSpace=21474836480
+a root\cimv2 Win32_Volume DriveLetter=C: DriveType=3 Capacity=1073741824000 FreeSpace=322122547200
+a root\cimv2 Win32_Volume DriveLetter=E: DriveType=5
+a root\cimv2 Win32_Volume DriveLetter=G: DriveType=2 Capacity=100 FreeSpace=1
+a root\cimv2 Win32_Volume DriveType=3 Capacity=100 FreeSpace=10
+b root\cimv2 Win32_Volume DriveLetter=C: DriveType=3 Capacity=0 FreeSpace=0
+";
+
+        private static readonly string NL = Environment.NewLine;
+
+        public DriveFreeSpaceTests()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "drivefreespace-tests-wmi.txt");
+            File.WriteAllText(path, Data);
+            Environment.SetEnvironmentVariable("WMI_STANDIN_DATA", path);
+        }
+
+        private static (bool Success, long Value, string Details) Scan(string address, params string[] pairs)
+        {
+            var plugin = new DriveFreeSpacePlugin();
+            var store = new Store();
+            for (int i = 0; i < pairs.Length; i += 2)
+            {
+                store.SetString(pairs[i], pairs[i + 1]);
+            }
+            (bool, long, string) result = (false, -1, "no callback");
+            plugin.CreateScanner(address, new Login { UserName = "u", Password = "p" }, null, plugin.LoadOptions(store),
+                (success, value, details, userObject) => result = (success, value, details), null).Start();
+            return result;
+        }
+
+        [Fact]
+        public void OptionsLoadDefaultsSaveAndReadBack()
+        {
+            var plugin = new DriveFreeSpacePlugin();
+            var options = (DriveFreeSpaceOptions)plugin.LoadOptions(new Store());
+            Assert.Equal("", options.Drives);
+            Assert.Equal(MeasurementUnit.mbyte, options.Unit);
+            Assert.Equal(ScannerOperation.Min, options.Operation);
+
+            var saved = new Store();
+            options.Save(saved);
+            Assert.Equal(new Store { ["Unit"] = "mbyte", ["Operation"] = "Min" }, saved);
+
+            options = (DriveFreeSpaceOptions)plugin.LoadOptions(new Store { ["Drives"] = "c,d", ["Unit"] = "percent" });
+            Assert.Equal("c,d", options.Drives);
+            Assert.Equal(MeasurementUnit.percent, options.Unit);
+        }
+
+        [Fact]
+        public void ChosenDrivesInMegabytes()
+        {
+            var result = Scan("a", "Drives", "C:, d, c");
+            Assert.True(result.Success, result.Details);
+            Assert.Equal(20480, result.Value);
+            Assert.Equal("C: 300 Gb (30%)" + NL + "D: 20 Gb (20%)" + NL, result.Details);
+        }
+
+        [Fact]
+        public void AllFixedDrivesInPercent()
+        {
+            var result = Scan("a", "Unit", "percent");
+            Assert.True(result.Success, result.Details);
+            Assert.Equal(20, result.Value);
+            Assert.Equal("C: 300 Gb (30%)" + NL + "D: 20 Gb (20%)" + NL, result.Details);
+
+            result = Scan("b", "Unit", "percent");
+            Assert.True(result.Success, result.Details);
+            Assert.Equal(0, result.Value);
+            Assert.Equal("C: 0 Gb (0%)" + NL, result.Details);
+        }
+
+        [Fact]
+        public void UnknownAddressOrNoMatchingDriveFails()
+        {
+            var result = Scan("unknown");
+            Assert.False(result.Success);
+            Assert.Contains("unknown", result.Details);
+
+            Assert.False(Scan("a", "Drives", "x").Success);
+        }
+    }
+}
