@@ -75,24 +75,14 @@ b root\cimv2 Win32_Volume DriveLetter=C: DriveType=3 Capacity=0 FreeSpace=0
         [Fact]
         public void ChosenDrivesInMegabytes()
         {
-            var result = Scan("a", "Drives", "C:, d, c");
-            Assert.True(result.Success, result.Details);
-            Assert.Equal(20480, result.Value);
-            Assert.Equal("C: 300 Gb (30%)" + NL + "D: 20 Gb (20%)" + NL, result.Details);
+            Assert.Equal((true, 20480L, "C: 300 Gb (30%)" + NL + "D: 20 Gb (20%)" + NL), Scan("a", "Drives", "C:, d, c"));
         }
 
         [Fact]
         public void AllFixedDrivesInPercent()
         {
-            var result = Scan("a", "Unit", "percent");
-            Assert.True(result.Success, result.Details);
-            Assert.Equal(20, result.Value);
-            Assert.Equal("C: 300 Gb (30%)" + NL + "D: 20 Gb (20%)" + NL, result.Details);
-
-            result = Scan("b", "Unit", "percent");
-            Assert.True(result.Success, result.Details);
-            Assert.Equal(0, result.Value);
-            Assert.Equal("C: 0 Gb (0%)" + NL, result.Details);
+            Assert.Equal((true, 20L, "C: 300 Gb (30%)" + NL + "D: 20 Gb (20%)" + NL), Scan("a", "Unit", "percent"));
+            Assert.Equal((true, 0L, "C: 0 Gb (0%)" + NL), Scan("b", "Unit", "percent"));
         }
 
         [Fact]
