@@ -86,13 +86,13 @@ namespace Sysavik.NetViewer.Plugins.DriveFreeSpace
                 string driveLetter = System.Convert.ToString(values[i + 1]);
                 long freeSpace = System.Convert.ToInt64(values[i + 2]);
 
-                long totalSizeInGb = (long)System.Math.Round(freeSpace / 1024.0 / 1024.0 / 1024.0);
+                long freeSpaceInGb = (long)System.Math.Round(freeSpace / 1024.0 / 1024.0 / 1024.0);
 
                 // Example: 50 GiB free of 200 GiB gives 25; a zero capacity gives 0 and avoids
                 // dividing by zero.
                 long freeSpacePercent = totalSize > 0? (long)System.Math.Round(100 * 1.0 * freeSpace / totalSize) :0;
 
-                results.Add($"{driveLetter} {totalSizeInGb} Gb ({freeSpacePercent}%)");
+                results.Add($"{driveLetter} {freeSpaceInGb} Gb ({freeSpacePercent}%)");
                 // Capacity and the drive letter are removed, so FreeSpace moves to index i and the
                 // next drive starts at i + 1.
                 props.RemoveAt(i + 1);
