@@ -69,7 +69,7 @@ namespace Sysavik.NetViewer.Plugins.DriveFreeSpace
                     }
 
                     sb.Append("DriveLetter='");
-                    sb.Append((char)drive);
+                    sb.Append(drive);
                     sb.Append(":'");
                 }
                 return sb.ToString();
