@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Example;
 using Sysavik.NetViewer.Plugins.API;
 using Sysavik.NetViewer.Plugins.DriveFreeSpace;
 using Xunit;
@@ -9,19 +10,6 @@ namespace DriveFreeSpace.Tests
 {
     public class DriveFreeSpaceTests
     {
-        private class Store : Dictionary<string, string>, IOptionsLoader, IOptionsWriter
-        {
-            public string GetStringDef(string name, string def)
-            {
-                return TryGetValue(name, out string value) ? value : def;
-            }
-
-            public void SetString(string name, string value)
-            {
-                this[name] = value;
-            }
-        }
-
         private const string Data = @"# D: before C:, to see the details sorted
 a root\cimv2 Win32_Volume DriveLetter=D: DriveType=3 Capacity=107374182400 FreeSpace=21474836480
 a root\cimv2 Win32_Volume DriveLetter=C: DriveType=3 Capacity=1073741824000 FreeSpace=322122547200
@@ -43,7 +31,7 @@ b root\cimv2 Win32_Volume DriveLetter=C: DriveType=3 Capacity=0 FreeSpace=0
         private static (bool Success, long Value, string Details) Scan(string address, params string[] pairs)
         {
             var plugin = new DriveFreeSpacePlugin();
-            var store = new Store();
+            var store = new PairStore();
             for (int i = 0; i < pairs.Length; i += 2)
             {
                 store.SetString(pairs[i], pairs[i + 1]);
@@ -58,16 +46,16 @@ b root\cimv2 Win32_Volume DriveLetter=C: DriveType=3 Capacity=0 FreeSpace=0
         public void OptionsLoadDefaultsSaveAndReadBack()
         {
             var plugin = new DriveFreeSpacePlugin();
-            var options = (DriveFreeSpaceOptions)plugin.LoadOptions(new Store());
+            var options = (DriveFreeSpaceOptions)plugin.LoadOptions(new PairStore());
             Assert.Equal("", options.Drives);
             Assert.Equal(MeasurementUnit.mbyte, options.Unit);
             Assert.Equal(ScannerOperation.Min, options.Operation);
 
-            var saved = new Store();
+            var saved = new PairStore();
             options.Save(saved);
-            Assert.Equal(new Store { ["Unit"] = "mbyte", ["Operation"] = "Min" }, saved);
+            Assert.Equal(new Dictionary<string, string> { ["Unit"] = "mbyte", ["Operation"] = "Min" }, saved.Pairs);
 
-            options = (DriveFreeSpaceOptions)plugin.LoadOptions(new Store { ["Drives"] = "c,d", ["Unit"] = "percent" });
+            options = (DriveFreeSpaceOptions)plugin.LoadOptions(new PairStore { Pairs = { ["Drives"] = "c,d", ["Unit"] = "percent" } });
             Assert.Equal("c,d", options.Drives);
             Assert.Equal(MeasurementUnit.percent, options.Unit);
         }
