@@ -29,6 +29,10 @@ namespace Sysavik.NetViewer.Plugins.WMI
                 throw new InvalidOperationException("WMI_STANDIN_DATA names no data file.");
             }
 
+            string[] selected = query.Groups[1].Value.Split(',', StringSplitOptions.TrimEntries);
+            // The WHERE clause as alternatives (or) of terms that must all hold (and).
+            var alternatives = query.Groups[3].Success ? Regex.Split(query.Groups[3].Value, @"\s+or\s+", RegexOptions.IgnoreCase).Select(any => Regex.Split(any, @"\s+and\s+", RegexOptions.IgnoreCase)).ToList() : null;
+
             bool reachable = false;
             var results = new List<SortedDictionary<string, object>>();
             foreach (string line in File.ReadAllLines(path))
@@ -50,15 +54,15 @@ namespace Sysavik.NetViewer.Plugins.WMI
                     string[] pair = property.Split('=', 2);
                     instance[pair[0]] = ulong.TryParse(pair[1], NumberStyles.None, CultureInfo.InvariantCulture, out ulong number) ? number : pair[1];
                 }
-                if (query.Groups[3].Success && !Regex.Split(query.Groups[3].Value, @"\s+or\s+", RegexOptions.IgnoreCase).Any(all => Regex.Split(all, @"\s+and\s+", RegexOptions.IgnoreCase).All(term => Matches(instance, term))))
+                if (alternatives != null && !alternatives.Any(terms => terms.All(term => Matches(instance, term))))
                 {
                     continue;
                 }
 
                 var result = new SortedDictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-                foreach (string name in query.Groups[1].Value.Split(','))
+                foreach (string name in selected)
                 {
-                    result[name.Trim()] = instance.GetValueOrDefault(name.Trim());
+                    result[name] = instance.GetValueOrDefault(name);
                 }
                 results.Add(result);
             }
