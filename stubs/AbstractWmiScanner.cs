@@ -61,7 +61,7 @@ namespace Sysavik.NetViewer.Plugins.WMI
                 details = GetDetails(props, values);
                 foreach (object value in values)
                 {
-                    if (DecodeValue(value, out long longValue, out string stringValue) && (!found || longValue < min))
+                    if (DecodeValue(value, out long longValue, out _) && (!found || longValue < min))
                     {
                         min = longValue;
                         found = true;
